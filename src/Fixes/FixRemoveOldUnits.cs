@@ -1,0 +1,25 @@
+using Renvarix.Utility;
+using TaleWorlds.CampaignSystem;
+using TaleWorlds.Core;
+
+namespace MixedGenderTroops.Fixes
+{
+    internal static class FixRemoveOldUnits
+    {
+        internal static void Do(Game g)
+        {
+            Logger.Indent("Fix: FixRemoveOldUnits");
+
+            // Character-creation units and ignored units from other mods are left out. Every "_f"
+            // in the id is removed, not only the suffix.
+            new Uninstaller(g).UninstallUnits(
+                c => !CharacterObjectExtensions.IsWithPrefix(c, "player_char_creation")
+                  && !CharacterObjectExtensions.IsUnitFromOtherModThatShouldBeIgnored(c)
+                  && (CharacterObjectExtensions.IsWithSuffix(c, "_f")),
+                c => c.StringId.Replace("_f", string.Empty)
+            );
+
+            Logger.Undent();
+        }
+    }
+}
