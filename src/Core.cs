@@ -179,8 +179,8 @@ namespace MixedGenderTroops
         Logger.Indent("Removing baldness");
 
         // Baldness is removed from both the converted units and the new copies.
-        BaldnessRemover.RemoveBaldness(tc.InPlaceTargets, overwriteNonHeroes: true);
-        BaldnessRemover.RemoveBaldness(newFemales, overwriteNonHeroes: true);
+        BaldnessRemover.RemoveBaldness(tc.InPlaceTargets, alsoAfros: true);
+        BaldnessRemover.RemoveBaldness(newFemales, alsoAfros: true);
 
         Logger.Undent();
       }

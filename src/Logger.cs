@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 
-namespace MixedGenderTroops
+namespace MixedGenderTroops.Utility
 {
     /// <summary>
     /// Appends to the log and error files on every call; Indent and Undent nest log lines by two

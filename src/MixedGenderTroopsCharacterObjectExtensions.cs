@@ -3,7 +3,7 @@ using TaleWorlds.CampaignSystem;
 using TaleWorlds.Core;
 using TaleWorlds.Library;
 
-namespace MixedGenderTroops
+namespace MixedGenderTroops.Utility
 {
     /// <summary>
     /// Helpers for telling mod-made female variants apart from base characters by their string id;

@@ -2,7 +2,7 @@ using TaleWorlds.Library;
 using System.IO;
 using Path = System.IO.Path;
 
-namespace MixedGenderTroops
+namespace MixedGenderTroops.Utility
 {
     /// <summary>
     /// Paths are built once on first access and cached; all files sit in the mod's folder under the

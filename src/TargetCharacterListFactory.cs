@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Renvarix.Utility;
 using TaleWorlds.CampaignSystem;
+using TaleWorlds.Core;
 
 namespace MixedGenderTroops
 {

@@ -12,12 +12,12 @@ namespace MixedGenderTroops.Config
     internal class MixedGenderTroopsScreen : ScreenBase
     {
         private GauntletLayer _gauntletLayer;
-        private MixedGenderTroopsOptionsViewModel _viewModel;
+        private OptionsViewModel _viewModel;
 
         protected override void OnInitialize()
         {
             base.OnInitialize();
-            _viewModel = new MixedGenderTroopsOptionsViewModel();
+            _viewModel = new OptionsViewModel();
             _gauntletLayer = new GauntletLayer(1);
             _gauntletLayer.LoadMovie("MixedGenderTroopsConfigScreen", _viewModel);
             // Restricts input so interaction goes to this layer while the screen is open.

@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
+using MixedGenderTroops;
+using Renvarix.Utility;
+using TaleWorlds.Library;
+using TaleWorlds.MountAndBlade;
+using Xunit;
+
+// The mod's files and options are shared by every test, so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace MixedGenderTroops.Tests
+{
+    /// <summary>
+    /// The game's part in the tests: the game's folder is the test output, which holds
+    /// Modules/MixedGenderTroops/, and Core is called as the game calls it.
+    /// </summary>
+    internal static class Host
+    {
+        internal static readonly MBSubModuleBase Module = new Core();
+
+        [ModuleInitializer]
+        internal static void SetGameFolder() => BasePath.Name = AppContext.BaseDirectory;
+
+        internal static string Options => PathProvider.ConfigFilePath;
+
+        internal static void LoadModule() => Module.OnSubModuleLoad();
+
+        /// <summary>Writes options.xml as a user would leave it, from the defaults changed by edit.</summary>
+        internal static void WriteOptions(Action<MixedGenderTroopsConfig> edit = null)
+        {
+            var config = new MixedGenderTroopsConfig();
+            config.CreateCultureSettingsFromKnownCultures(config.KnownCulturesList);
+            edit?.Invoke(config);
+            config.Save();
+        }
+
+        internal static MixedGenderTroopsConfig ReadOptions() => Serializer.Deserialize<MixedGenderTroopsConfig>(Options);
+
+        internal static string ModLog => File.ReadAllText(PathProvider.LogFilePath);
+
+        internal static string ErrorLog => File.ReadAllText(PathProvider.ErrorFilePath);
+    }
+}
