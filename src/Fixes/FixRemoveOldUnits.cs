@@ -10,13 +10,13 @@ namespace MixedGenderTroops.Fixes
         {
             Logger.Indent("Fix: FixRemoveOldUnits");
 
-            // Character-creation units and ignored units from other mods are left out. Every "_f"
-            // in the id is removed, not only the suffix.
+            // Character-creation units and ignored units from other mods are left out. Only the
+            // trailing "_f" is removed.
             new Uninstaller(g).UninstallUnits(
                 c => !CharacterObjectExtensions.IsWithPrefix(c, "player_char_creation")
                   && !CharacterObjectExtensions.IsUnitFromOtherModThatShouldBeIgnored(c)
                   && (CharacterObjectExtensions.IsWithSuffix(c, "_f")),
-                c => c.StringId.Replace("_f", string.Empty)
+                c => c.StringId.Substring(0, c.StringId.Length - "_f".Length)
             );
 
             Logger.Undent();
