@@ -3,6 +3,7 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using MixedGenderTroops;
 using Renvarix.Utility;
+using Start;
 using TaleWorlds.Library;
 using TaleWorlds.MountAndBlade;
 using Xunit;
@@ -34,6 +35,17 @@ namespace MixedGenderTroops.Tests
             config.CreateCultureSettingsFromKnownCultures(config.KnownCulturesList);
             edit?.Invoke(config);
             config.Save();
+        }
+
+        /// <summary>Starts the example's campaign, new or saved, with these options, as the game does.</summary>
+        internal static World Run(bool savedGame = false, Action<MixedGenderTroopsConfig> options = null)
+        {
+            WriteOptions(options);
+            var world = new World(savedGame);
+            Logger.ResetLog();
+            Module.OnGameInitializationFinished(world.Game);
+            Assert.Equal("", ErrorLog);
+            return world;
         }
 
         internal static MixedGenderTroopsConfig ReadOptions() => Serializer.Deserialize<MixedGenderTroopsConfig>(Options);

@@ -1,11 +1,14 @@
+using System;
 using System.IO;
 using System.Linq;
 using Renvarix.Utility;
+using TaleWorlds.DotNet;
 using Xunit;
 
 namespace MixedGenderTroops.Tests
 {
-    /// <summary>Job 1: the game loads the module; and the Renvarix.Utility rules it rests on.</summary>
+    /// <summary>Jobs 1 and 2: the game loads the module and shows its main menu; and the
+    /// Renvarix.Utility rules they rest on.</summary>
     public class ModuleLoadTests
     {
         [Fact]
@@ -56,6 +59,33 @@ namespace MixedGenderTroops.Tests
             Host.WriteOptions(c => c.CultureSettings.Clear());
             Host.LoadModule();
             Assert.Equal(16, Host.ReadOptions().CultureSettings.Count);
+        }
+
+        [Fact]
+        public void MainMenuLogsTheGameAndModulesShowsTheMessageAndYieldsCompanions()
+        {
+            Host.WriteOptions(c => c.DoCompanions = true);
+            Managed.ModulesVersionStr = "Native#v1.0.0\nMixed Gender Companions#v2.0\nNoVersion";
+            var shown = new StringWriter();
+            Console.SetOut(shown);
+            try
+            {
+                Logger.ResetLog();
+                Host.Module.OnBeforeInitialModuleScreenSetAsRoot();
+
+                Assert.Equal("Loaded Mixed Gender Troops 1.0.0.0", shown.ToString().Trim());
+                Assert.Contains("Game version: stand-in", Host.ModLog);
+                Assert.Contains($"{"Mixed Gender Companions",40} {"v2.0",20}", Host.ModLog);
+                Assert.Contains($"{"NoVersion",40} {"????",20}", Host.ModLog);
+                Assert.False(MixedGenderTroopsConfig.LoadFromFile().DoCompanions);
+                Assert.True(Host.ReadOptions().DoCompanions);
+            }
+            finally
+            {
+                Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
+                Core.HAS_MGP = false;
+                Managed.ModulesVersionStr = "";
+            }
         }
 
         [Fact]
