@@ -33,11 +33,13 @@ namespace Start
             Managed.ModulesVersionStr = "Native#v1.0.0\n" + loaded;
             module.OnBeforeInitialModuleScreenSetAsRoot();
 
-            if (mode == "new" || mode == "load")
+            if (mode == "options")
+                Options.Run(args.Skip(1).ToArray());
+            else if (mode == "new" || mode == "load")
                 RunCampaign(module, mode == "load");
             else
             {
-                Console.WriteLine("usage: Start [new | load]");
+                Console.WriteLine("usage: Start [new | load | options KEY=VALUE... [cancel]]");
                 return 2;
             }
             Console.WriteLine("mod.log: " + Path.Combine(ModuleFolder, "mod.log"));
