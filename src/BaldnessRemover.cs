@@ -85,7 +85,7 @@ namespace MixedGenderTroops
 
             if (newMax != fgpmax._currentHair)
             {
-                MBBodyProperties.SetHair(ref bpmax, newMax, fgpmin._curBeard, fgpmax._curFaceTattoo);
+                MBBodyProperties.SetHair(ref bpmax, newMax, fgpmax._curBeard, fgpmax._curFaceTattoo);
                 c.StaticBodyPropertiesMax = bpmax.StaticProperties;
             }
         }

@@ -111,16 +111,12 @@ namespace MixedGenderTroops
         }
 
         /// <summary>
-        /// Female characters return unchanged. Others take the body ranges and dynamic body
-        /// properties of villager_&lt;culture id&gt;. If that object is not found, the call only
-        /// logs and leaves the character as it was.
+        /// A female takes the body ranges and dynamic body properties of
+        /// townswoman_&lt;culture id&gt;, a male those of villager_&lt;culture id&gt;. If that object
+        /// is not found, the call only logs and leaves the character as it was.
         /// </summary>
         public static void UpdateFaceTemplate(CharacterObject copy)
         {
-            if (copy.IsFemale)
-            {
-                return;
-            }
             var modTroopTempalteToCopy = copy.IsFemale ? "townswoman_" + copy.Culture.StringId : "villager_" + copy.Culture.StringId;
             var toCopy = MBObjectManager.Instance.GetObject<CharacterObject>(modTroopTempalteToCopy);
             if (toCopy == null)

@@ -262,8 +262,9 @@ namespace MixedGenderTroops
                 if (value == _config.NamingOption) return;
                 _config.NamingOption = value;
                 CurrentNamingOptionText = NamingOptionStringifier.ToString(value);
-                // The NamingOptionVM IsSelected flags are not cleared here, so the radio entries
-                // can show more than one checked.
+                // Only the chosen entry of the radio list stays checked.
+                foreach (var naming in NamingOptionsList)
+                    naming.IsSelected = naming.Value == value;
                 OnPropertyChanged("CurrentNamingOptionText");
             }
         }
@@ -325,9 +326,8 @@ namespace MixedGenderTroops
             get => _femaleRatioAsInt > 99;
             set
             {
-                // _isSelected can lag behind the ratio after a slider change, so this early return
-                // can swallow a click that would change FemaleRatio.
-                if (value == _isSelected) return;
+                // Compared with what the box shows, so a click always changes FemaleRatio.
+                if (value == IsSelected) return;
                 _isSelected = value;
                 FemaleRatio = value ? 100 : 0;
             }

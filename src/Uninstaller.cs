@@ -23,9 +23,9 @@ namespace MixedGenderTroops
             _g = g;
         }
         /// <summary>
-        /// Order matters: parties, battles, recruitment, cultures and clans are rewritten first,
-        /// and the characters are unregistered only at the end, so no live reference still points
-        /// at an unregistered object.
+        /// Order matters: parties, battles, recruitment, cultures, clans and town mercenaries are
+        /// rewritten first, and the characters are unregistered only at the end, so no live
+        /// reference still points at an unregistered object.
         /// </summary>
         internal void UninstallUnits(Func<CharacterObject, bool> selector, Func<CharacterObject, string> maleVersionSelector)
         {
@@ -46,6 +46,7 @@ namespace MixedGenderTroops
             UninstallFromRecruitment(_g);
             UninstallFromCultures(_g);
             UninstallFromClans(_g);
+            RemoveFromTownMercenary(_g);
             UninstallFromRegister(_g);
         }
         void UninstallFromParties(Game g)
@@ -308,9 +309,6 @@ namespace MixedGenderTroops
             roster.RemoveZeroCounts();
         }
 
-        /// <summary>
-        /// This method is not called from UninstallUnits.
-        /// </summary>
         void RemoveFromTownMercenary(Game g)
         {
             foreach(var tmp in _g.ObjectManager.GetObjectTypeList<Town>().Select(t => t.MercenaryData).Where(t => t.TroopType != null && Selector(t.TroopType)))

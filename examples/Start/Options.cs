@@ -11,8 +11,8 @@ namespace Start
     /// <summary>
     /// The options menu, as a player works it: clicks the mod's entry, sets each KEY=VALUE on the screen
     /// that opens, presses Done (or Cancel, when "cancel" is given) and prints options.xml. A KEY is a
-    /// bound property (FemaleRatio=30, DoLords=true), a culture (vlandia=80), or NamingOption with the
-    /// start of an option's label (NamingOption=Add).
+    /// bound property (FemaleRatio=30, DoLords=true), a culture's ratio or check box (vlandia=80,
+    /// vlandia=off), or NamingOption with the start of an option's label (NamingOption=Add).
     /// </summary>
     internal static class Options
     {
@@ -30,17 +30,23 @@ namespace Start
                 var culture = Find(movie, "CultureList", label => label == "Apply to " + key.Replace('_', ' '));
                 if (key == "NamingOption")
                     movie.Click($"NamingOptionsList/{Find(movie, "NamingOptionsList", label => label.StartsWith(value, StringComparison.OrdinalIgnoreCase))}/ExecuteSelectNaming");
+                else if (culture >= 0 && (value == "on" || value == "off"))
+                    movie.SetValue($"CultureList/{culture}/IsSelected", value == "on");
                 else if (culture >= 0)
                     movie.SetValue($"CultureList/{culture}/FemaleRatio", value);
                 else
                     movie.SetValue(key, value);
                 Console.WriteLine("Set " + arg);
             }
+            Console.WriteLine("Checked on the screen: naming " + string.Join(", ", Checked(movie, "NamingOptionsList")) + "; cultures " + string.Join(", ", Checked(movie, "CultureList")));
             var button = args.Contains("cancel") ? "ExecuteCancel" : "ExecuteDone";
             movie.Click(button);
             Console.WriteLine($"Pressed {button}; the screen is {(ScreenManager.TopScreen == screen ? "still open" : "closed")}.");
             Console.WriteLine(File.ReadAllText(Path.Combine(Program.ModuleFolder, "options.xml")));
         }
+
+        private static string[] Checked(TaleWorlds.GauntletUI.Data.GauntletMovie movie, string list) =>
+            Enumerable.Range(0, ((IList)movie.GetValue(list)).Count).Where(i => (bool)movie.GetValue($"{list}/{i}/IsSelected")).Select(i => (string)movie.GetValue($"{list}/{i}/Label")).ToArray();
 
         /// <summary>The index of the entry of a bound list whose label fits, or -1.</summary>
         private static int Find(TaleWorlds.GauntletUI.Data.GauntletMovie movie, string list, Func<string, bool> fits)

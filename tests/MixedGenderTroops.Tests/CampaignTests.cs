@@ -1,6 +1,7 @@
 using System.Linq;
 using Start;
 using TaleWorlds.CampaignSystem;
+using TaleWorlds.Core;
 using TaleWorlds.Engine;
 using Xunit;
 
@@ -37,6 +38,39 @@ namespace MixedGenderTroops.Tests
             Assert.Equal(0, helmet.MeshCount);
             Assert.Equal(2, crown.MeshCount);
             Assert.Contains("vlandian_recruit__ft_female", world.Campaign.EncyclopediaManager.Pages);
+        }
+
+        [Fact]
+        public void CopiesAndFemalesInPlaceTakeTheFaceOfTheCulturesTownswoman()
+        {
+            var world = Host.Run(options: c =>
+            {
+                c.DoLords = true;
+                c.RemoveBaldness = false;
+            });
+
+            var townswoman = world.Troop("townswoman_vlandia");
+            foreach (var female in new[] { world.Troop("vlandian_recruit__ft_female"), world.Troop("lord_1_1") })
+            {
+                Assert.Equal(townswoman.StaticBodyPropertiesMin, female.StaticBodyPropertiesMin);
+                Assert.Equal(townswoman.StaticBodyPropertiesMax, female.StaticBodyPropertiesMax);
+            }
+        }
+
+        [Fact]
+        public void BaldnessIsRemovedFromFemalesOnlyKeepingEachEndsBeardAndTattoo()
+        {
+            var female = new CharacterObject { IsFemale = true, StaticBodyPropertiesMin = new StaticBodyProperties(0, 2, 1), StaticBodyPropertiesMax = new StaticBodyProperties(20, 4, 3) };
+            var bald = new CharacterObject { IsFemale = true, StaticBodyPropertiesMin = new StaticBodyProperties(0, 0, 0), StaticBodyPropertiesMax = new StaticBodyProperties(0, 0, 0) };
+            var male = new CharacterObject { StaticBodyPropertiesMin = new StaticBodyProperties(0, 2, 1) };
+
+            BaldnessRemover.RemoveBaldness(new[] { female, bald, male });
+
+            Assert.Equal(new StaticBodyProperties(1, 2, 1), female.StaticBodyPropertiesMin);
+            Assert.Equal(new StaticBodyProperties(16, 4, 3), female.StaticBodyPropertiesMax);
+            Assert.Equal(new StaticBodyProperties(1, 0, 0), bald.StaticBodyPropertiesMin);
+            Assert.Equal(new StaticBodyProperties(8, 0, 0), bald.StaticBodyPropertiesMax);
+            Assert.Equal(new StaticBodyProperties(0, 2, 1), male.StaticBodyPropertiesMin);
         }
 
         [Fact]

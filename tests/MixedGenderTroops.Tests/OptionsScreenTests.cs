@@ -57,6 +57,30 @@ namespace MixedGenderTroops.Tests
         }
 
         [Fact]
+        public void ACultureAtFullRatioShowsCheckedAndTheFirstUntickSetsItToZero()
+        {
+            Host.WriteOptions(c => c.CultureSettings.AddOrUpdate("vlandia", 1));
+            var movie = Open();
+
+            Assert.Equal(true, movie.GetValue("CultureList/1/IsSelected"));
+            movie.SetValue("CultureList/1/IsSelected", false);
+            Assert.Equal(0, movie.GetValue("CultureList/1/FemaleRatio"));
+            movie.Click("ExecuteCancel");
+        }
+
+        [Fact]
+        public void ChoosingANamingOptionLeavesOnlyItSelected()
+        {
+            Host.WriteOptions();
+            var movie = Open();
+
+            movie.Click("NamingOptionsList/2/ExecuteSelectNaming");
+
+            Assert.Equal(new object[] { false, false, true }, Enumerable.Range(0, 3).Select(i => movie.GetValue($"NamingOptionsList/{i}/IsSelected")));
+            movie.Click("ExecuteCancel");
+        }
+
+        [Fact]
         public void WithNoKnownCulturesTheScreenListsTheDefaultOnes()
         {
             Host.WriteOptions(c => c.KnownCultures = "");

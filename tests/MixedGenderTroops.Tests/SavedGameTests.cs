@@ -27,6 +27,15 @@ namespace MixedGenderTroops.Tests
         }
 
         [Fact]
+        public void OldUnitsWithTheFSuffixFoldIntoTheirMaleUnit()
+        {
+            var world = Host.Run(savedGame: true);
+
+            Assert.Null(world.Troop("vlandian_footman_f"));
+            Assert.Contains("7 vlandian_footman,", Roster(world.LordParty.MemberRoster));
+        }
+
+        [Fact]
         public void ASwitchedOnGroupKeepsItsFemales()
         {
             var world = Host.Run(savedGame: true, options: c => c.DoLords = true);
@@ -52,6 +61,15 @@ namespace MixedGenderTroops.Tests
             Assert.Equal("vlandian_recruit", world.Objects.GetObject<CultureObject>("vlandia").BasicTroop.StringId);
             Assert.Equal("vlandian_recruit", world.Clan.BasicTroop.StringId);
             Assert.Equal(new[] { "vlandian_recruit 4-10", "vlandian_footman 2-6", "vlandian_bowman 1-3" }, Stacks(world, "vlandia_template"));
+        }
+
+        [Fact]
+        public void UninstallPutsTheTownsMercenariesBackOnTheMaleUnit()
+        {
+            var world = Host.Run(savedGame: true, options: c => c.Uninstall = true);
+
+            Assert.Equal("vlandian_footman", world.Town.Town.MercenaryData.TroopType.StringId);
+            Assert.Equal(6, world.Town.Town.MercenaryData.Number);
         }
     }
 }
