@@ -108,8 +108,7 @@ namespace Start
             }
             Troop("main_hero_father").IsFemale = true;
             Troop("main_hero_mother").IsFemale = false;
-            var wanderer = Unit("spc_wanderer_vlandia", "Wanderer", vlandia, Occupation.Wanderer);
-            wanderer.IsTemplate = true;
+            Unit("spc_wanderer_vlandia", "Wanderer", vlandia, Occupation.Wanderer).IsTemplate = true;
             Unit("spc_wanderer_vlandia__mtg_companion", "Wanderer", vlandia, Occupation.Wanderer, female: true).IsTemplate = true;
             Hero("companion_v", "Elys", vlandia, Occupation.Wanderer, female: true).Template = Troop("spc_wanderer_vlandia__mtg_companion");
         }

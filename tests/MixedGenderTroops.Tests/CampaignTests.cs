@@ -105,7 +105,7 @@ namespace MixedGenderTroops.Tests
             Assert.InRange(bandits.MemberRoster.TotalManCount, 5, 17);
             Assert.Equal(0, lords.MemberRoster.TotalManCount);
             lords.FillPartyStacks(world.Template("vlandia_template"), MobileParty.PartyTypeEnum.Lord);
-            Assert.InRange(lords.MemberRoster.TotalManCount, 4, 19);
+            Assert.InRange(lords.MemberRoster.TotalManCount, 7, 20);
         }
 
         [Fact]
