@@ -1,10 +1,12 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using MBOptionScreen.Settings;
 using TaleWorlds.Engine.GauntletUI;
 using TaleWorlds.Engine.Screens;
+using TaleWorlds.GauntletUI.Data;
 
 namespace Start
 {
@@ -45,14 +47,15 @@ namespace Start
             Console.WriteLine(File.ReadAllText(Path.Combine(Program.ModuleFolder, "options.xml")));
         }
 
-        private static string[] Checked(TaleWorlds.GauntletUI.Data.GauntletMovie movie, string list) =>
-            Enumerable.Range(0, ((IList)movie.GetValue(list)).Count).Where(i => (bool)movie.GetValue($"{list}/{i}/IsSelected")).Select(i => (string)movie.GetValue($"{list}/{i}/Label")).ToArray();
+        private static string[] Checked(GauntletMovie movie, string list) =>
+            Entries(movie, list).Where(i => (bool)movie.GetValue($"{list}/{i}/IsSelected")).Select(i => Label(movie, list, i)).ToArray();
 
         /// <summary>The index of the entry of a bound list whose label fits, or -1.</summary>
-        private static int Find(TaleWorlds.GauntletUI.Data.GauntletMovie movie, string list, Func<string, bool> fits)
-        {
-            var count = ((IList)movie.GetValue(list)).Count;
-            return Enumerable.Range(0, count).FirstOrDefault(i => fits((string)movie.GetValue($"{list}/{i}/Label")), -1);
-        }
+        private static int Find(GauntletMovie movie, string list, Func<string, bool> fits) =>
+            Entries(movie, list).FirstOrDefault(i => fits(Label(movie, list, i)), -1);
+
+        private static IEnumerable<int> Entries(GauntletMovie movie, string list) => Enumerable.Range(0, ((IList)movie.GetValue(list)).Count);
+
+        private static string Label(GauntletMovie movie, string list, int i) => (string)movie.GetValue($"{list}/{i}/Label");
     }
 }
