@@ -178,9 +178,10 @@ namespace MixedGenderTroops
       {
         Logger.Indent("Removing baldness");
 
-        // Baldness is removed from both the converted units and the new copies.
+        // Baldness is removed from the converted units and the new copies; in in-place-only mode
+        // the targets themselves were converted.
         BaldnessRemover.RemoveBaldness(tc.InPlaceTargets, alsoAfros: true);
-        BaldnessRemover.RemoveBaldness(newFemales, alsoAfros: true);
+        BaldnessRemover.RemoveBaldness(config.CreateMixedParties ? newFemales : tc.Targets, alsoAfros: true);
 
         Logger.Undent();
       }

@@ -82,6 +82,7 @@ namespace MixedGenderTroops.Tests
             Assert.True(world.Troop("vlandian_recruit").IsFemale);
             Assert.True(world.Troop("vlandian_horseman").IsFemale);
             Assert.Equal("Vlandian Recruit", world.Troop("vlandian_recruit").Name.ToString());
+            Assert.Equal(16, world.Troop("vlandian_recruit").StaticBodyPropertiesMax.Hair);
             Assert.Equal(new[] { "vlandian_recruit 4-10", "vlandian_footman 2-6", "vlandian_bowman 1-3" }, Stacks(world, "vlandia_template"));
 
             var saved = Host.Run(savedGame: true, options: c => c.CreateMixedParties = false);
