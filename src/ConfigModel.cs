@@ -67,10 +67,21 @@ namespace MixedGenderTroops
         /// </summary>
         public string KnownCultures { get; set; } = "battania;vlandia;aserai;empire;sturgia;khuzait;looters;sea_raiders;mountain_bandits;forest_bandits;desert_bandits;steppe_bandits;darshi;nord;vakken;neutral_culture";
         public CultureSettings CultureSettings { get; set; }
+
+        /// <summary>
+        /// The file's DoCompanions while Mixed Gender Companions turns it off in memory.
+        /// </summary>
+        private bool userDoCompanions;
         
+        /// <summary>
+        /// DoCompanions is written as the file had it unless it was switched on since.
+        /// </summary>
         public void Save()
         {
+            var doCompanions = DoCompanions;
+            DoCompanions |= userDoCompanions;
             Serializer.Serialize(PathProvider.ConfigFilePath, this);
+            DoCompanions = doCompanions;
         }
 
         /// <summary>
@@ -147,10 +158,11 @@ namespace MixedGenderTroops
                 cfg.Upgrade();
             }
 
-            // Applied after saving, so the override stays in memory only and the file keeps the
-            // user's DoCompanions value.
+            // Applied after saving, and kept out of later saves, so the override stays in memory
+            // only and the file keeps the user's DoCompanions value.
             if (Core.HAS_MGP)
             {
+                cfg.userDoCompanions = cfg.DoCompanions;
                 cfg.DoCompanions = false;
                 Logger.Log("Mixed Gender Companions detected, turning DoCompanions off in Mixed Gender Troops");
             }

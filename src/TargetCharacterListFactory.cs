@@ -14,7 +14,7 @@ namespace MixedGenderTroops
     /// </summary>
     internal static Func<CharacterObject, bool> DoLordsSelector = c => c.Occupation == Occupation.Lord;
     internal static Func<CharacterObject, bool> DoNotablesSelector = (c => c.Occupation == Occupation.Headman || c.Occupation == Occupation.Gangster || c.Occupation == Occupation.Wanderer);
-    internal static Func<CharacterObject, bool> DoMerchantsSelector = (c => c.Occupation == Occupation.Shopkeeper || c.Occupation == Occupation.Tavernkeeper || c.Occupation == Occupation.RuralNotable || c.Occupation == Occupation.Merchant || c.Occupation == Occupation.ArtisanMerchant || c.Occupation == Occupation.PrisonGuard || c.Occupation == Occupation.DesertBandit || c.Occupation == Occupation.Blacksmith || c.Occupation == Occupation.ShopWorker || c.Occupation == Occupation.CaravanGuard);
+    internal static Func<CharacterObject, bool> DoMerchantsSelector = (c => c.Occupation == Occupation.ShopKeeper || c.Occupation == Occupation.Tavernkeeper || c.Occupation == Occupation.RuralNotable || c.Occupation == Occupation.Merchant || c.Occupation == Occupation.ArtisanMerchant || c.Occupation == Occupation.PrisonGuard || c.Occupation == Occupation.DesertBandit || c.Occupation == Occupation.Blacksmith || c.Occupation == Occupation.ShopWorker || c.Occupation == Occupation.CaravanGuard);
 
     /// <summary>
     /// Any StringId starting with one of these is never a target.
@@ -119,11 +119,11 @@ namespace MixedGenderTroops
       targets.Apply(config.DoCavalry, c => c.IsMounted && !c.IsArcher);
       targets.Apply(config.DoCavalryArchers, c => c.IsMounted && c.IsArcher);
 
-      // Villagers, townsmen and soldiers of cultures with a ratio above 0 are added whatever the
-      // class toggles.
+      // Villagers and townsmen of cultures with a ratio above 0 are added whatever the class
+      // toggles; soldiers come only through the toggles above.
       foreach (var cs in config.CultureSettings.Where(c => c.Ratio > 0))
       {
-        targets.Apply(isEnabled: true, selector: c => c.Culture?.StringId == cs.Culture && (c.Occupation == Occupation.Villager || c.Occupation == Occupation.Townsman || c.Occupation == Occupation.Soldier));
+        targets.Apply(isEnabled: true, selector: c => c.Culture?.StringId == cs.Culture && (c.Occupation == Occupation.Villager || c.Occupation == Occupation.Townsman));
       }
 
       Logger.Log($"Post filter targets: {targets.Count}");

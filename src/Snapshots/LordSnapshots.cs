@@ -33,9 +33,9 @@ namespace MixedGenderTroops.Snapshots
 
             var targetCharacters = TargetCharacterListFactory.Create(g, config);
             // Each line is a constructor call ready to paste into a Get list, with the name in a
-            // trailing comment, e.g. new LordSnapShot("lord_1_1", False), // name. Sorting by
+            // trailing comment, e.g. new Snapshot("lord_1_1", false), // name. Sorting by
             // occupation keeps each group together for copying.
-            List<string> sortedCharacters = targetCharacters.InPlaceTargets.OrderBy(c => c.Occupation).Select(c => $"new {c.Occupation}SnapShot(\"{c.StringId}\", {c.IsFemale}), // {c.Name}").ToList();
+            List<string> sortedCharacters = targetCharacters.InPlaceTargets.OrderBy(c => c.Occupation).Select(c => $"new Snapshot(\"{c.StringId}\", {(c.IsFemale ? "true" : "false")}), // {c.Name}").ToList();
             string joinedCharacters = string.Join(System.Environment.NewLine, sortedCharacters);
         }
 

@@ -15,7 +15,7 @@ namespace TaleWorlds.CampaignSystem
     public enum Occupation
     {
         NotAssigned, Wanderer, Bandit, Gangster, GangLeader, Artisan, ArtisanMerchant, Merchant, Headman, RuralNotable,
-        Lord, Villager, Townsman, Soldier, Special, Shopkeeper, ShopKeeper, Tavernkeeper, PrisonGuard, DesertBandit,
+        Lord, Villager, Townsman, Soldier, Special, ShopKeeper, Tavernkeeper, PrisonGuard, DesertBandit,
         Blacksmith, ShopWorker, CaravanGuard, Armorer, GoodsTrader, HorseTrader, Musician, Weaponsmith
     }
 

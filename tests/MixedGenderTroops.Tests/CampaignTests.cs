@@ -107,7 +107,16 @@ namespace MixedGenderTroops.Tests
             Assert.Equal(0, lords.MemberRoster.TotalManCount);
             lords.FillPartyStacks(world.Template("vlandia_template"), MobileParty.PartyTypeEnum.Lord);
             Assert.InRange(lords.MemberRoster.TotalManCount, 7, 20);
+
+            // A postfix under the prefix's own id is applied beside it.
+            Renvarix.Utility.HarmonyPatchFactory.Postfix<MobileParty, CampaignTests>("mgt.fixes.fillpartystack", nameof(MobileParty.FillPartyStacks), nameof(CountFill));
+            lords.FillPartyStacks(world.Template("vlandia_template"), MobileParty.PartyTypeEnum.Lord);
+            Assert.Equal(1, fills);
         }
+
+        private static int fills;
+
+        private static void CountFill() => fills++;
 
         [Fact]
         public void TargetListsFollowTheClassTogglesCulturesListsAndIgnoredUnits()
@@ -120,8 +129,8 @@ namespace MixedGenderTroops.Tests
 
             var targets = TargetCharacterListFactory.Create(world.Game, config);
 
-            // Soldiers of a culture with a ratio come whatever the class toggles; a listed unit goes in place.
-            Assert.Equal(new[] { "vlandian_footman", "vlandian_recruit", "vlandian_horseman", "villager_vlandia", "townswoman_vlandia" }, targets.Targets.Select(c => c.StringId));
+            // Soldiers come only through the class toggles; a listed unit goes in place.
+            Assert.Equal(new[] { "vlandian_footman", "vlandian_recruit", "villager_vlandia", "townswoman_vlandia" }, targets.Targets.Select(c => c.StringId));
             Assert.Equal(new[] { "vlandian_mounted_archer", "lord_1_1" }, targets.InPlaceTargets.Select(c => c.StringId));
         }
 

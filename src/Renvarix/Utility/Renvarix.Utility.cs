@@ -48,10 +48,11 @@ namespace Renvarix.Utility
             MethodInfo original = ReflectionTools.GetMethod<TO>(originalMethodName);
             MethodInfo patch = ReflectionTools.GetMethod<TN>(patchMethodName);
             // Harmony reports null here when no Harmony patch of any kind exists on the method;
-            // only then is the patch applied.
+            // the patch is applied then, or when the method is patched only under this same id and
+            // not yet with this patch method of this type.
             Patches info = Harmony.GetPatchInfo(original);
             string fullOriginalMethodName = typeof(TO).Name + "." + originalMethodName;
-            if (info == null)
+            if (info == null || (info.Owners.Count == 1 && info.Owners[0] == id && !(type == PatchType.Prefix ? info.Prefixes : info.Postfixes).Any(p => p.PatchMethod == patch)))
             {
                 switch (type)
                 {
@@ -71,9 +72,9 @@ namespace Renvarix.Utility
 
                 return;
             }
-            // A method patched only under this same id counts as already done, so calling Patch
-            // twice with one id is harmless; any other owner, or a mix of owners, aborts without
-            // patching.
+            // A method that already holds this patch under this same id counts as done, so calling
+            // Patch twice with one id is harmless; any other owner, or a mix of owners, aborts
+            // without patching.
             if (info.Owners.Count == 1 && info.Owners[0] == id)
             {
                 Logger.Log("Already patched");
