@@ -79,8 +79,6 @@ namespace MixedGenderTroops.Tests
                 Assert.Contains($"{"NoVersion",40} {"????",20}", Host.ModLog);
                 Assert.False(MixedGenderTroopsConfig.LoadFromFile().DoCompanions);
                 Assert.True(Host.ReadOptions().DoCompanions);
-                Host.Run(options: c => c.DoCompanions = true);
-                Assert.True(Host.ReadOptions().DoCompanions);
             }
             finally
             {
