@@ -52,7 +52,8 @@ namespace Renvarix.Utility
             // not yet with this patch method of this type.
             Patches info = Harmony.GetPatchInfo(original);
             string fullOriginalMethodName = typeof(TO).Name + "." + originalMethodName;
-            if (info == null || (info.Owners.Count == 1 && info.Owners[0] == id && !(type == PatchType.Prefix ? info.Prefixes : info.Postfixes).Any(p => p.PatchMethod == patch)))
+            bool ownedOnlyById = info != null && info.Owners.Count == 1 && info.Owners[0] == id;
+            if (info == null || (ownedOnlyById && !(type == PatchType.Prefix ? info.Prefixes : info.Postfixes).Any(p => p.PatchMethod == patch)))
             {
                 switch (type)
                 {
@@ -75,7 +76,7 @@ namespace Renvarix.Utility
             // A method that already holds this patch under this same id counts as done, so calling
             // Patch twice with one id is harmless; any other owner, or a mix of owners, aborts
             // without patching.
-            if (info.Owners.Count == 1 && info.Owners[0] == id)
+            if (ownedOnlyById)
             {
                 Logger.Log("Already patched");
                 return;
