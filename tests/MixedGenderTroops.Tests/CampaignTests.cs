@@ -7,7 +7,7 @@ using Xunit;
 
 namespace MixedGenderTroops.Tests
 {
-    /// <summary>Jobs 3, 5 and 8: a campaign starts with the mod; and the target lists, names and
+    /// <summary>A campaign starts with the mod; and the target lists, names and
     /// stack splits they rest on.</summary>
     public class CampaignTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace MixedGenderTroops.Tests
 {
-    /// <summary>Jobs 1 and 2: the game loads the module and shows its main menu; and the
+    /// <summary>The game loads the module and shows its main menu; and the
     /// Renvarix.Utility rules they rest on.</summary>
     public class ModuleLoadTests
     {

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace MixedGenderTroops.Tests
 {
-    /// <summary>Job 9: the options menu's entry opens the options screen, whose Done saves.</summary>
+    /// <summary>The options menu's entry opens the options screen, whose Done saves.</summary>
     public class OptionsScreenTests
     {
         /// <summary>Clicks the mod's entry in the options menu, as a player would.</summary>

@@ -5,7 +5,7 @@ using static MixedGenderTroops.Tests.CampaignTests;
 
 namespace MixedGenderTroops.Tests
 {
-    /// <summary>Jobs 6 and 7: a saved campaign is repaired, or the mod uninstalled from it.</summary>
+    /// <summary>A saved campaign is repaired, or the mod uninstalled from it.</summary>
     public class SavedGameTests
     {
         [Fact]

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace MixedGenderTroops.Tests
 {
-    /// <summary>Job 4: the behavior that job 3 adds rolls the volunteers of notables.</summary>
+    /// <summary>The behavior that a campaign start adds rolls the volunteers of notables.</summary>
     public class VolunteerTests
     {
         private static string[] Volunteers(World world) =>
