@@ -13,9 +13,9 @@ namespace MixedGenderTroops
             return c?.StringId.EndsWith(suffix) ?? false;
         }
 
-        internal static bool IsWithPrefix(this CharacterObject c, string suffix)
+        internal static bool IsWithPrefix(this CharacterObject c, string prefix)
         {
-            return c?.StringId.StartsWith(suffix) ?? false;
+            return c?.StringId.StartsWith(prefix) ?? false;
         }
 
         internal static bool IsFemaleTroopFromMod(this CharacterObject c)

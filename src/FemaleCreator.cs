@@ -90,7 +90,7 @@ namespace MixedGenderTroops
         {
             // When c is already a mod female it serves as its own template, and the clone is built
             // from its male counterpart.
-            var templateL = c.IsFemaleTroopFromMod()
+            var template = c.IsFemaleTroopFromMod()
                 ? c
                 : c.GetFemaleVersion(g);
 
@@ -98,7 +98,7 @@ namespace MixedGenderTroops
                 ? c.GetMaleVersion(g)
                 : c;
             
-            CharacterObject characterObject = CharacterObjectCloner.Clone(male, $"{male.StringId}{Core.FEMALE_ID_SUFFIX}", templateL);
+            CharacterObject characterObject = CharacterObjectCloner.Clone(male, $"{male.StringId}{Core.FEMALE_ID_SUFFIX}", template);
             characterObject.SetIsFemale(true);
             CharacterObjectCloner.UpdateFaceTemplate(characterObject);
             
@@ -107,11 +107,11 @@ namespace MixedGenderTroops
             
             // A clone is registered with the object manager only when no earlier female version
             // existed; otherwise it takes the place of the existing one through the template.
-            if (templateL == null)
+            if (template == null)
             {
                 g.ObjectManager.RegisterObject<CharacterObject>(characterObject);
             }
-            Logger.Log($"Made female version of {male.Name,40} {male.StringId,40}      => {characterObject.Name,40}      New={templateL == null}");
+            Logger.Log($"Made female version of {male.Name,40} {male.StringId,40}      => {characterObject.Name,40}      New={template == null}");
             return characterObject;
         }
 
@@ -183,8 +183,8 @@ namespace MixedGenderTroops
                         // list inside the loop.
                         foreach (PartyTemplateStack partyTemplateStack in partyTemplateObject.Stacks.ToList())
                         {
-                            CharacterObject exclude = partyTemplateStack.Character;
-                            double ratio = config.RatioForCharacterCulture(exclude);
+                            CharacterObject character = partyTemplateStack.Character;
+                            double ratio = config.RatioForCharacterCulture(character);
                             // Both shares round half away from zero, so a stack with max 1 and
                             // ratio 0.5 gives the female stack 1 and the male stack 1, the total
                             // can grow by one.
@@ -195,7 +195,7 @@ namespace MixedGenderTroops
                             int minV = (int)Math.Round(partyTemplateStack.MinValue * (1 - ratio));
                             int maxV = (int)Math.Round(partyTemplateStack.MaxValue * (1 - ratio));
                             
-                            var female = exclude.GetFemaleVersion(g);
+                            var female = character.GetFemaleVersion(g);
                             if (female != null)
                             {
                                 bool added = false;
@@ -204,7 +204,7 @@ namespace MixedGenderTroops
                                 // maximum; with both zero the original stack stays as it was.
                                 if (maxV > 0)
                                 {
-                                    partyTemplateObject.Stacks.Add(new PartyTemplateStack(exclude, minV, maxV));
+                                    partyTemplateObject.Stacks.Add(new PartyTemplateStack(character, minV, maxV));
                                     added = true;
                                 }
                                 if (newMaxV > 0)
@@ -222,7 +222,7 @@ namespace MixedGenderTroops
                                     // is not reported.
                                     if (partyTemplateObject.StringId != "crazyman_party_template")
                                     {
-                                        Logger.LogError($"IncludingFemalesInParties didn't add anything, partyId={partyTemplateObject.StringId}, character={exclude.StringId}, ratio={ratio}, min={partyTemplateStack.MinValue} max={partyTemplateStack.MaxValue}");
+                                        Logger.LogError($"IncludingFemalesInParties didn't add anything, partyId={partyTemplateObject.StringId}, character={character.StringId}, ratio={ratio}, min={partyTemplateStack.MinValue} max={partyTemplateStack.MaxValue}");
                                     }
                                 }
 
@@ -230,7 +230,7 @@ namespace MixedGenderTroops
                                 // stack is put back if the split removed the last one.
                                 if (partyTemplateObject.Stacks.Count == 0)
                                 {
-                                    Logger.LogError($"IncludingFemalesInParties caused a stack to become empty: partyId={partyTemplateObject.StringId}, character={exclude.StringId}, ratio={ratio}, min={partyTemplateStack.MinValue} max={partyTemplateStack.MaxValue}");
+                                    Logger.LogError($"IncludingFemalesInParties caused a stack to become empty: partyId={partyTemplateObject.StringId}, character={character.StringId}, ratio={ratio}, min={partyTemplateStack.MinValue} max={partyTemplateStack.MaxValue}");
                                     partyTemplateObject.Stacks.Add(partyTemplateStack);
                                 }
 

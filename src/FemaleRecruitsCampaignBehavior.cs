@@ -79,9 +79,9 @@ namespace MixedGenderTroops
             float f = MBRandom.RandomFloatRanged(0.0f, 1f);
             // Falls back to c itself when a version is missing, so a unit with no counterpart
             // always stays as it is.
-            CharacterObject r = c.GetMaleVersion(Game.Current) ?? c;
-            CharacterObject m = c.GetFemaleVersion(Game.Current) ?? c;
-            return f > ratio  ? r : m;
+            CharacterObject male = c.GetMaleVersion(Game.Current) ?? c;
+            CharacterObject female = c.GetFemaleVersion(Game.Current) ?? c;
+            return f > ratio  ? male : female;
         }        
 
         /// <summary>

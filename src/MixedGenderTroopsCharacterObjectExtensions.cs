@@ -15,9 +15,9 @@ namespace MixedGenderTroops.Utility
         {
             return c?.StringId.EndsWith(suffix) == true;
         }
-        internal static bool IsWithPrefix(this CharacterObject c, string suffix)
+        internal static bool IsWithPrefix(this CharacterObject c, string prefix)
         {
-            return c?.StringId.StartsWith(suffix) == true;
+            return c?.StringId.StartsWith(prefix) == true;
         }
         internal static bool IsFemaleTroopFromMod(this CharacterObject c)
         {

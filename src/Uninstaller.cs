@@ -90,12 +90,12 @@ namespace MixedGenderTroops
         {
             // The culture troop properties are written through reflection, so each one is set on
             // the object rather than through a public setter.
-            var basicTroopField = ReflectionTools.GetProperty<CultureObject>("BasicTroop");
-            var eliteBasicTroopField = ReflectionTools.GetProperty<CultureObject>("EliteBasicTroop");
-            var meleeEliteMilitiaTroopField = ReflectionTools.GetProperty<CultureObject>("MeleeEliteMilitiaTroop");
-            var meleeMilitiaTroopField = ReflectionTools.GetProperty<CultureObject>("MeleeMilitiaTroop");
-            var rangedEliteMilitiaTroopField = ReflectionTools.GetProperty<CultureObject>("RangedEliteMilitiaTroop");
-            var rangedMilitiaTroopField = ReflectionTools.GetProperty<CultureObject>("RangedMilitiaTroop");
+            var basicTroopProperty = ReflectionTools.GetProperty<CultureObject>("BasicTroop");
+            var eliteBasicTroopProperty = ReflectionTools.GetProperty<CultureObject>("EliteBasicTroop");
+            var meleeEliteMilitiaTroopProperty = ReflectionTools.GetProperty<CultureObject>("MeleeEliteMilitiaTroop");
+            var meleeMilitiaTroopProperty = ReflectionTools.GetProperty<CultureObject>("MeleeMilitiaTroop");
+            var rangedEliteMilitiaTroopProperty = ReflectionTools.GetProperty<CultureObject>("RangedEliteMilitiaTroop");
+            var rangedMilitiaTroopProperty = ReflectionTools.GetProperty<CultureObject>("RangedMilitiaTroop");
 
             // Each troop slot is checked on its own; null slots are skipped and unmatched slots
             // keep their value.
@@ -103,42 +103,42 @@ namespace MixedGenderTroops
             {
                 if (Selector(c.BasicTroop))
                 {
-                    basicTroopField.SetValue(c, GetMaleVersion(g, c.BasicTroop));
+                    basicTroopProperty.SetValue(c, GetMaleVersion(g, c.BasicTroop));
                 }
             }
             if (c.EliteBasicTroop != null)
             {
                 if (Selector(c.EliteBasicTroop))
                 {
-                    eliteBasicTroopField.SetValue(c, GetMaleVersion(g, c.EliteBasicTroop));
+                    eliteBasicTroopProperty.SetValue(c, GetMaleVersion(g, c.EliteBasicTroop));
                 }
             }
             if (c.MeleeEliteMilitiaTroop != null)
             {
                 if (Selector(c.MeleeEliteMilitiaTroop))
                 {
-                    meleeEliteMilitiaTroopField.SetValue(c, GetMaleVersion(g, c.MeleeEliteMilitiaTroop));
+                    meleeEliteMilitiaTroopProperty.SetValue(c, GetMaleVersion(g, c.MeleeEliteMilitiaTroop));
                 }
             }
             if (c.MeleeMilitiaTroop != null)
             {
                 if (Selector(c.MeleeMilitiaTroop))
                 {
-                    meleeMilitiaTroopField.SetValue(c, GetMaleVersion(g, c.MeleeMilitiaTroop));
+                    meleeMilitiaTroopProperty.SetValue(c, GetMaleVersion(g, c.MeleeMilitiaTroop));
                 }
             }
             if (c.RangedEliteMilitiaTroop != null)
             {
                 if (Selector(c.RangedEliteMilitiaTroop))
                 {
-                    rangedEliteMilitiaTroopField.SetValue(c, GetMaleVersion(g, c.RangedEliteMilitiaTroop));
+                    rangedEliteMilitiaTroopProperty.SetValue(c, GetMaleVersion(g, c.RangedEliteMilitiaTroop));
                 }
             }
             if (c.RangedMilitiaTroop != null)
             {
                 if (Selector(c.RangedMilitiaTroop))
                 {
-                    rangedMilitiaTroopField.SetValue(c, GetMaleVersion(g, c.RangedMilitiaTroop));
+                    rangedMilitiaTroopProperty.SetValue(c, GetMaleVersion(g, c.RangedMilitiaTroop));
                 }
             }
         }
@@ -260,15 +260,15 @@ namespace MixedGenderTroops
 
             var toReAdd = new List<FlattenedTroopRosterElement>();
             Logger.Log($"Removing units from roster: {string.Join(", ", set.Select(c => c.Troop?.StringId).Distinct())}");
-            foreach (var flattenedTroopRoster in set)
+            foreach (var element in set)
             {
-                var maleCharacter = GetMaleVersion(g, flattenedTroopRoster.Troop);
+                var maleCharacter = GetMaleVersion(g, element.Troop);
                 // Each entry is removed by its descriptor and a male entry is queued with the same
                 // state and xp; all queued entries are added back in one call after the loop.
-                roster.Remove(flattenedTroopRoster.Descriptor);
+                roster.Remove(element.Descriptor);
 
                 // A default descriptor is passed for the new entry.
-                toReAdd.Add(new FlattenedTroopRosterElement(maleCharacter, flattenedTroopRoster.State, flattenedTroopRoster.Xp, default(UniqueTroopDescriptor), flattenedTroopRoster.XpGained));
+                toReAdd.Add(new FlattenedTroopRosterElement(maleCharacter, element.State, element.Xp, default(UniqueTroopDescriptor), element.XpGained));
 
             }
             if (toReAdd.Any())
@@ -311,9 +311,9 @@ namespace MixedGenderTroops
 
         void RemoveFromTownMercenary(Game g)
         {
-            foreach(var tmp in _g.ObjectManager.GetObjectTypeList<Town>().Select(t => t.MercenaryData).Where(t => t.TroopType != null && Selector(t.TroopType)))
+            foreach(var mercenaryData in _g.ObjectManager.GetObjectTypeList<Town>().Select(t => t.MercenaryData).Where(t => t.TroopType != null && Selector(t.TroopType)))
             {
-                tmp.ChangeMercenaryType(GetMaleVersion(g, tmp.TroopType), tmp.Number);
+                mercenaryData.ChangeMercenaryType(GetMaleVersion(g, mercenaryData.TroopType), mercenaryData.Number);
             }
         }
         CharacterObject GetMaleVersion(Game g, CharacterObject c)
