@@ -56,9 +56,7 @@ namespace MixedGenderTroops
         var items = module.Contains('#') ? module.Split('#') : new[] { module, "????" };
         Logger.Log($"{items[0],40} {items[1],20}");
 
-        var hasMGP = items[0] == "Mixed Gender Companions";
-
-        if (hasMGP)
+        if (items[0] == "Mixed Gender Companions")
           Core.HAS_MGP = true;
       }
       Logger.Undent();

@@ -103,7 +103,7 @@ namespace MixedGenderTroops
             CharacterObjectCloner.UpdateFaceTemplate(characterObject);
             
             characterObject.Name = NameToFemale(male.Name, true, config.NamingOption);
-            (characterObject as MBObjectBase).AfterInitialized();
+            characterObject.AfterInitialized();
             
             // A clone is registered with the object manager only when no earlier female version
             // existed; otherwise it takes the place of the existing one through the template.

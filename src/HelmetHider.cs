@@ -42,8 +42,7 @@ namespace MixedGenderTroops
         return;
       }
 
-      MetaMesh mesh = null;
-      MetaMesh.GetMultiMesh(i.MultiMeshName, out mesh);
+      MetaMesh.GetMultiMesh(i.MultiMeshName, out MetaMesh mesh);
 
       mesh.ClearMeshes();
 

@@ -25,7 +25,6 @@ namespace MixedGenderTroops
     /// </summary>
     internal void Validate()
     {
-      var targets = Targets.Distinct().ToList();
       var inPlaceTargets = InPlaceTargets.Where(c => Targets.Any(t => t.StringId == c.StringId));
 
       if (inPlaceTargets.Any())

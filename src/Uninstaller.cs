@@ -171,9 +171,6 @@ namespace MixedGenderTroops
         {
             var events = g.ObjectManager.GetObjectTypeList<MapEvent>();
             Logger.Log($"Removing from {events.Count} events");
-
-            // This field handle is fetched but nothing below reads it.
-            var readyTroopsField = ReflectionTools.GetField<MapEventSide>("_readyTroopsPriorityQueue");
             foreach (var e in events)
             {
                 // A party may be listed both in InvolvedParties and in a side's records; a second

@@ -49,7 +49,6 @@ namespace MixedGenderTroops.Snapshots
             var selector = Selector();
             var snapshots = Get();
             var charactersToCheck = characters.Where(selector);
-            var className = GetType().Name;
             foreach(var snapshot in snapshots)
             {
                 var character = charactersToCheck.FirstOrDefault(c => c.StringId == snapshot.StringId);
